@@ -1,0 +1,3 @@
+<%@ Page Language="C#" %><%@ Import Namespace="SYLELIX.Components" %><%
+FileUtility.ResponseFile(Request, Response, "sample.txt", Request.PhysicalApplicationPath + "sample.txt", 102400);
+%>

@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// The web jobs, called through the running example site as a user calls them.
+public class SiteTests
+{
+    static readonly HttpClient Client = new HttpClient { BaseAddress = new Uri(Site.Url) };
+    static readonly string Up = Path.Combine(Site.Folder, "up");
+
+    static string Upload(params Tuple<string, string>[] files)
+    {
+        var form = new MultipartFormDataContent();
+        foreach (var file in files)
+            form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(file.Item2)), "file", file.Item1);
+        return Client.PostAsync("upload.aspx", form).Result.Content.ReadAsStringAsync().Result;
+    }
+
+    [Fact]
+    public void UpFileSavesAndListsFiles()
+    {
+        string stem = Guid.NewGuid().ToString("N");
+        string[] rows = Upload(Tuple.Create(stem + "a.txt", "first"), Tuple.Create(stem + "b.jpg", "second"))
+            .Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+
+        Assert.Equal(2, rows.Length);
+        string[][] sent = { new[] { "a", ".txt", "first" }, new[] { "b", ".jpg", "second" } };
+        for (int i = 0; i < 2; i++)
+        {
+            string name = stem + sent[i][0];
+            Assert.Matches("^" + Regex.Escape(Up) + "/" + name + @"\(\d+\)\" + sent[i][1] + "\t" + name + sent[i][1] + "$", rows[i]);
+            Assert.Equal(sent[i][2], File.ReadAllText(rows[i].Split('\t')[0]));
+        }
+    }
+
+    [Theory]
+    [InlineData("a.exe", 10)]
+    [InlineData("a.txt", 2000)]
+    [InlineData("a.aspx.txt", 10)]
+    public void UpFileRefusesFile(string name, int size)
+    {
+        string stem = Guid.NewGuid().ToString("N");
+        Assert.Equal("", Upload(Tuple.Create(stem + name, new string('x', size))).Trim());
+        Assert.Empty(Directory.GetFiles(Up, stem + "*"));
+    }
+
+    [Fact]
+    public void ResponseFileSendsWholeFileAndRange()
+    {
+        byte[] file = File.ReadAllBytes(Path.Combine(Site.Folder, "sample.txt"));
+        var whole = Client.GetAsync("download.aspx").Result;
+        Assert.Equal(HttpStatusCode.OK, whole.StatusCode);
+        Assert.Equal(file, whole.Content.ReadAsByteArrayAsync().Result);
+
+        var request = new HttpRequestMessage(HttpMethod.Get, "download.aspx");
+        request.Headers.Add("Range", "bytes=10-");
+        var rest = Client.SendAsync(request).Result;
+        Assert.Equal(HttpStatusCode.PartialContent, rest.StatusCode);
+        Assert.Equal(file.Skip(10).ToArray(), rest.Content.ReadAsByteArrayAsync().Result);
+    }
+
+    [Fact]
+    public void TransHtmlWritesPageOutput()
+    {
+        string name = Guid.NewGuid().ToString("N");
+        Client.GetAsync("static.aspx?name=" + name).Result.EnsureSuccessStatusCode();
+        Assert.Equal("<html><body>Hello " + name + "</body></html>\n", File.ReadAllText(Path.Combine(Site.Folder, "static.html")));
+    }
+}
