@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 // The web jobs, called through the running example site as a user calls them.
@@ -13,19 +14,19 @@ public class SiteTests
     static readonly HttpClient Client = new HttpClient { BaseAddress = new Uri(Site.Url) };
     static readonly string Up = Path.Combine(Site.Folder, "up");
 
-    static string Upload(params Tuple<string, string>[] files)
+    static async Task<string> Upload(params Tuple<string, string>[] files)
     {
         var form = new MultipartFormDataContent();
         foreach (var file in files)
             form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(file.Item2)), "file", file.Item1);
-        return Client.PostAsync("upload.aspx", form).Result.Content.ReadAsStringAsync().Result;
+        return await (await Client.PostAsync("upload.aspx", form)).Content.ReadAsStringAsync();
     }
 
     [Fact]
-    public void UpFileSavesAndListsFiles()
+    public async Task UpFileSavesAndListsFiles()
     {
         string stem = Guid.NewGuid().ToString("N");
-        string[] rows = Upload(Tuple.Create(stem + "a.txt", "first"), Tuple.Create(stem + "b.jpg", "second"))
+        string[] rows = (await Upload(Tuple.Create(stem + "a.txt", "first"), Tuple.Create(stem + "b.jpg", "second")))
             .Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
         Assert.Equal(2, rows.Length);
@@ -42,33 +43,33 @@ public class SiteTests
     [InlineData("a.exe", 10)]
     [InlineData("a.txt", 2000)]
     [InlineData("a.aspx.txt", 10)]
-    public void UpFileRefusesFile(string name, int size)
+    public async Task UpFileRefusesFile(string name, int size)
     {
         string stem = Guid.NewGuid().ToString("N");
-        Assert.Equal("", Upload(Tuple.Create(stem + name, new string('x', size))).Trim());
+        Assert.Equal("", (await Upload(Tuple.Create(stem + name, new string('x', size)))).Trim());
         Assert.Empty(Directory.GetFiles(Up, stem + "*"));
     }
 
     [Fact]
-    public void ResponseFileSendsWholeFileAndRange()
+    public async Task ResponseFileSendsWholeFileAndRange()
     {
         byte[] file = File.ReadAllBytes(Path.Combine(Site.Folder, "sample.txt"));
-        var whole = Client.GetAsync("download.aspx").Result;
+        var whole = await Client.GetAsync("download.aspx");
         Assert.Equal(HttpStatusCode.OK, whole.StatusCode);
-        Assert.Equal(file, whole.Content.ReadAsByteArrayAsync().Result);
+        Assert.Equal(file, await whole.Content.ReadAsByteArrayAsync());
 
         var request = new HttpRequestMessage(HttpMethod.Get, "download.aspx");
         request.Headers.Add("Range", "bytes=10-");
-        var rest = Client.SendAsync(request).Result;
+        var rest = await Client.SendAsync(request);
         Assert.Equal(HttpStatusCode.PartialContent, rest.StatusCode);
-        Assert.Equal(file.Skip(10).ToArray(), rest.Content.ReadAsByteArrayAsync().Result);
+        Assert.Equal(file.Skip(10).ToArray(), await rest.Content.ReadAsByteArrayAsync());
     }
 
     [Fact]
-    public void TransHtmlWritesPageOutput()
+    public async Task TransHtmlWritesPageOutput()
     {
         string name = Guid.NewGuid().ToString("N");
-        Client.GetAsync("static.aspx?name=" + name).Result.EnsureSuccessStatusCode();
+        (await Client.GetAsync("static.aspx?name=" + name)).EnsureSuccessStatusCode();
         Assert.Equal("<html><body>Hello " + name + "</body></html>\n", File.ReadAllText(Path.Combine(Site.Folder, "static.html")));
     }
 }
