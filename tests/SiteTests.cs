@@ -26,11 +26,11 @@ public class SiteTests
     public async Task UpFileSavesAndListsFiles()
     {
         string stem = Guid.NewGuid().ToString("N");
-        string[] rows = (await Upload(Tuple.Create(stem + "a.txt", "first"), Tuple.Create(stem + "b.jpg", "second")))
+        string[] rows = (await Upload(Tuple.Create(stem + "a.txt", "first"), Tuple.Create(stem + "b.jpg", new string('y', 1000))))
             .Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
         Assert.Equal(2, rows.Length);
-        string[][] sent = { new[] { "a", ".txt", "first" }, new[] { "b", ".jpg", "second" } };
+        string[][] sent = { new[] { "a", ".txt", "first" }, new[] { "b", ".jpg", new string('y', 1000) } };
         for (int i = 0; i < 2; i++)
         {
             string name = stem + sent[i][0];
@@ -62,6 +62,7 @@ public class SiteTests
         request.Headers.Add("Range", "bytes=10-");
         var rest = await Client.SendAsync(request);
         Assert.Equal(HttpStatusCode.PartialContent, rest.StatusCode);
+        Assert.Equal("bytes 10-" + (file.Length - 1) + "/" + file.Length, rest.Content.Headers.ContentRange.ToString());
         Assert.Equal(file.Skip(10).ToArray(), await rest.Content.ReadAsByteArrayAsync());
     }
 

@@ -109,7 +109,7 @@ namespace SYLELIX.Components
                     if (files[i].FileName.Length > 0)
                     {
                         //效验文件尺寸
-                        if (files[i].ContentLength > UpFileSize)
+                        if (files[i].ContentLength > UpFileSize * 1024)
                         {
                             isFileOk = false;
                             break;
@@ -155,7 +155,7 @@ namespace SYLELIX.Components
                             aFileName = aFileName.Replace("'", "''").Trim();
                             DateTime nowTime = DateTime.Now;
 
-                            string fileToken = nowTime.Year.ToString() + nowTime.Month.ToString() + nowTime.Minute.ToString() + nowTime.Second.ToString() + nowTime.Millisecond.ToString();
+                            string fileToken = nowTime.Year.ToString() + nowTime.Month.ToString() + nowTime.Day.ToString() + nowTime.Hour.ToString() + nowTime.Minute.ToString() + nowTime.Second.ToString() + nowTime.Millisecond.ToString();
                             if (aFileName == string.Empty)
                             {
                                 aFileName = DateTime.Now.Millisecond.ToString() + aFileExtension;
@@ -213,11 +213,12 @@ namespace SYLELIX.Components
                         _Response.StatusCode = 206;
                         string[] range = _Request.Headers["Range"].Split(new char[] { '=', '-' });
                         startBytes = Convert.ToInt64(range[1]);
+                        _Response.AddHeader("Content-Range", "bytes " + startBytes + "-" + (fileLength - 1) + "/" + fileLength);
                     }
                     _Response.AddHeader("Content-Length", (fileLength - startBytes).ToString());
                     _Response.AddHeader("Connection", "Keep-Alive");
                     _Response.ContentType = "application/octet-stream";
-                    _Response.AddHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(_fileName, System.Text.Encoding.UTF8));
+                    _Response.AddHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(_fileName, System.Text.Encoding.UTF8).Replace("+", "%20"));
 
                     _br.BaseStream.Seek(startBytes, SeekOrigin.Begin);
                     int maxCount = (int)System.Math.Floor((double)((fileLength - startBytes) / pack)) + 1;
