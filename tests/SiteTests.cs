@@ -26,11 +26,11 @@ public class SiteTests
     public async Task UpFileSavesAndListsFiles()
     {
         string stem = Guid.NewGuid().ToString("N");
-        string[] rows = (await Upload(Tuple.Create(stem + "a.txt", "first"), Tuple.Create(stem + "b.jpg", new string('y', 1000))))
+        string[][] sent = { new[] { "a", ".txt", "first" }, new[] { "b", ".jpg", new string('y', 1000) } };
+        string[] rows = (await Upload(sent.Select(f => Tuple.Create(stem + f[0] + f[1], f[2])).ToArray()))
             .Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
         Assert.Equal(2, rows.Length);
-        string[][] sent = { new[] { "a", ".txt", "first" }, new[] { "b", ".jpg", new string('y', 1000) } };
         for (int i = 0; i < 2; i++)
         {
             string name = stem + sent[i][0];
