@@ -30,11 +30,11 @@ public class ServiceFactory
         Type[] types = service.GetTypes();
         foreach (var item in types)
         {
-            var ces = item.GetInterfaces();
-            bool flag = ces.Length > 1;
-            foreach (var t in ces)
+            var interfaces = item.GetInterfaces();
+            bool severalInterfaces = interfaces.Length > 1;
+            foreach (var t in interfaces)
             {
-                if (flag)
+                if (severalInterfaces)
                 {
                     // A class with several interfaces is registered only under each interface's
                     // own name, so callers must resolve it with GetService<T>(typeof(T).Name).
@@ -61,7 +61,7 @@ public class ServiceFactory
 
     public static T LazyT<T>() where T : class
     {
-        Lazy<T> sl = new Lazy<T>(() => GetService<T>());
-        return sl.Value;
+        Lazy<T> lazy = new Lazy<T>(() => GetService<T>());
+        return lazy.Value;
     }
 }
