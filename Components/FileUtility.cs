@@ -164,7 +164,7 @@ namespace SYLELIX.Components
                             else
                             {
                                 newFileName = aFileName + "(" + fileToken + ")" + aFileExtension;
-                                aFileName = aFileName + aFileExtension; ;
+                                aFileName = aFileName + aFileExtension;
                             }
 
                             if (aFileName.Length != 0)
@@ -207,7 +207,7 @@ namespace SYLELIX.Components
                     long fileLength = _stream.Length;
                     long startBytes = 0;
                     double pack = 10240;//10K bytes
-                    int sleep = (int)System.Math.Floor((double)(1000 * pack / _speed)) + 1;
+                    int sleep = (int)System.Math.Floor(1000 * pack / _speed) + 1;
                     if (_Request.Headers["Range"] != null)
                     {
                         _Response.StatusCode = 206;
@@ -221,12 +221,12 @@ namespace SYLELIX.Components
                     _Response.AddHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(_fileName, System.Text.Encoding.UTF8).Replace("+", "%20"));
 
                     _br.BaseStream.Seek(startBytes, SeekOrigin.Begin);
-                    int maxCount = (int)System.Math.Floor((double)((fileLength - startBytes) / pack)) + 1;
+                    int maxCount = (int)System.Math.Floor((fileLength - startBytes) / pack) + 1;
                     for (int i = 0; i < maxCount; i++)
                     {
                         if (_Response.IsClientConnected)
                         {
-                            _Response.BinaryWrite(_br.ReadBytes(Int32.Parse(pack.ToString())));
+                            _Response.BinaryWrite(_br.ReadBytes((int)pack));
                             Thread.Sleep(sleep);
                         }
                         else
